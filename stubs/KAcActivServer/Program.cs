@@ -23,7 +23,7 @@ namespace KAcActivServer
         string user;
         string company = "";
 
-        static int Main(string[] args)
+        static void Main(string[] args)
         {
             foreach (string pair in args.Skip(1))
                 users[pair.Split('=')[0]] = pair.Substring(pair.IndexOf('=') + 1);
@@ -34,7 +34,6 @@ namespace KAcActivServer
             host.Open();
             Console.WriteLine("KAcActivServer listening at " + address);
             Thread.Sleep(Timeout.Infinite);
-            return 0;
         }
 
         void Call(string operation, params object[] values)
