@@ -97,7 +97,9 @@ namespace KAcActivBD
             g_valueA = valueA;
             g_valueB = valueB;
 
-            // The previous channel is replaced without being closed.
+            // The previous channel is aborted, since it may be faulted, so its session does not
+            // stay open.
+            ((IClientChannel)com)?.Abort();
             com = new ServiceWrapper<IKAcActivWCF>(valueA, valueB).Channel; 
         }
 
