@@ -63,8 +63,8 @@ namespace KAcActivBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
 
         /// <summary>
         /// This user-facing inactivity text replaces the WCF message for communication and timeout
@@ -82,7 +82,7 @@ namespace KAcActivBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -94,8 +94,8 @@ namespace KAcActivBD
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = valueA;
+            g_port = valueB;
 
             // The previous channel is aborted, since it may be faulted, so its session does not
             // stay open.

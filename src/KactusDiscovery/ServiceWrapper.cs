@@ -7,17 +7,17 @@ using System.ServiceModel.Description;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Opens a session channel of the contract T to the application server at host valueA and
-    /// port valueB, over net.tcp without security.
+    /// Opens a session channel of the contract T to the application server at the given
+    /// host and port, over net.tcp without security.
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
             var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                "net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name);
+                "net.tcp://" + host + ":" + port + "/" + typeof(T).Name);
             KnownTypesSerializer.ApplyTo(factory.Endpoint.Contract);
             Channel = factory.CreateChannel();
         }
