@@ -544,8 +544,7 @@ namespace KAcActivBD
             try
             {
                 System.Object[] pArrDataIN = (System.Object[])pDataIN;
-                Int32 iRetorno = com.GenerarRMT(pArrDataIN);
-                return iRetorno;
+                return com.GenerarRMT(pArrDataIN);
             }
             catch (FaultException ex)
             {
